@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -33,6 +36,25 @@ public class SetupTests{
    picker.SelectedIndex=0;
    Assert.Equal("포탈랩 · 설치 2026.10.07.1",form.Text);
    Assert.Equal("기기 ID 재발급",All<Button>(form).Last().Text);
+  }
+ }
+ [Fact] public void ExeCarriesThePayloadThatInstallRuns(){
+  using(var stream=typeof(UnifiedSetup).Assembly.GetManifestResourceStream("SelteBex.Payload"))
+  using(var zip=new ZipArchive(stream,ZipArchiveMode.Read))
+   Assert.Contains(zip.Entries,e=>e.FullName=="InstallUnified.ps1");
+ }
+
+ [Fact] public void PickedLanguageIsSavedForTheInstalledTools(){
+  var root=Path.Combine(Path.GetTempPath(),Guid.NewGuid().ToString());
+  using(var form=new UnifiedSetup()){
+   var picker=All<ComboBox>(form).Single();
+   try{
+    picker.SelectedIndex=2;
+    PortalSetupLanguage.Save(root);
+    var saved=File.ReadAllText(Path.Combine(root,"seltebex-language.txt"));
+    Assert.Equal("vi",saved);
+    Assert.Contains(saved,PortalLocale.Codes);
+   }finally{picker.SelectedIndex=0;Directory.Delete(root,true);}
   }
  }
 }
