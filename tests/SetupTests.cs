@@ -38,6 +38,7 @@ public class SetupTests{
    Assert.Equal("기기 ID 재발급",All<Button>(form).Last().Text);
   }
  }
+
  [Fact] public void ExeCarriesThePayloadThatInstallRuns(){
   using(var stream=typeof(UnifiedSetup).Assembly.GetManifestResourceStream("SelteBex.Payload"))
   using(var zip=new ZipArchive(stream,ZipArchiveMode.Read))
