@@ -27,7 +27,7 @@ internal class UnifiedSetup:Form{
  }}
  public UnifiedSetup(){
   Text="포탈랩 · 설치 2026.10.07.1";ClientSize=new Size(600,505);Font=new Font("Malgun Gothic",10);StartPosition=FormStartPosition.CenterScreen;
-  var title=new Label{Text="포탈랩 시작하기",Location=new Point(24,22),AutoSize=true,Font=new Font("Malgun Gothic",22,FontStyle.Bold)};Controls.Add(title);
+  Controls.Add(new Label{Text="포탈랩 시작하기",Location=new Point(24,22),AutoSize=true,Font=new Font("Malgun Gothic",22,FontStyle.Bold)});
   remove.Text="이전 설치 삭제";remove.SetBounds(415,25,160,38);remove.Click+=async delegate{if(busy)return;
   if(PortalSetupLanguage.Show(this,"재설치를 위해 이전 포탈랩 서비스와 자동 실행 등록을 삭제합니다.\n진행 중인 포탈랩 원격 연결이 끊길 수 있습니다.\n기기 ID·비밀번호, 설정 파일과 입력 드라이버는 보존합니다.\n완료 후 ‘이 PC에 설치’를 눌러 주세요.\n\n이전 설치를 삭제할까요?","이전 설치 삭제",MessageBoxButtons.YesNo,MessageBoxIcon.Warning,MessageBoxDefaultButton.Button2)==DialogResult.Yes)await Install(true);};Controls.Add(remove);
   Controls.Add(new Label{Text="이 PC에 화면 공유와 입력 장치를 설치하고 재부팅 시 자동 시작합니다.\n설치에 동의하면 인증된 관리자가 추가 승인 없이 화면 보기·원격 조작,\n파일 전송·재부팅을 할 수 있습니다. 공유는 클라이언트에서 종료할 수 있습니다.\nWindows 10/11 64비트 · 설치할 PC의 인터넷 연결이 필요합니다.\n입력 장치용 시험 게시자 인증서를 신뢰하며, 부팅 설정은 변경하지 않습니다.",Location=new Point(26,78),Size=new Size(550,115)});
